@@ -42,12 +42,13 @@ namespace PicturePuzzle
             int size_ = data[14] + (data[15] << 8);    
             if (size != size_)
                 throw new Exception("Image is not quadratic");
-            if (data.Length < size * size_ * 3 + 18)
+            int offset = 18 + data[0];
+            if (data.Length < size * size_ * 3 + offset)
                 throw new Exception("TGA file is too small");
             result.bgr = new byte[size * size_ * 3];
-            // Pixels are read right after the 18-byte header, so an image ID field or colour map
-            // is not skipped.
-            Array.Copy(data, 18, result.bgr, 0, size * size_ * 3);
+            // Pixels are read right after the 18-byte header and the image ID field, so a colour
+            // map is not skipped.
+            Array.Copy(data, offset, result.bgr, 0, size * size_ * 3);
 
             // Bottom-left origin is flipped so that row 0 is always the top.
             if (attributes == 0)
