@@ -48,29 +48,29 @@ namespace PicturePuzzle
             totalCost = 0;
 
             // Find all sides
-            var idx1 = new[] { 1, 5, 7, 3 };
+            var sideIndices = new[] { 1, 5, 7, 3 };
             for (int i = 0; i < 4; i++)
             {
-                totalCost += FindBestSideAndRemove(list, costFunction, out result[idx1[i]], center, (Rotation)i);
+                totalCost += FindBestSideAndRemove(list, costFunction, out result[sideIndices[i]], center, (Rotation)i);
                 // Only sides are pruned; corner costs are added without checking the limit.
                 if (totalCost >= stopAtCost)
                     return null;
             }
 
             // Find all corners
-            var idx0 = new[] { 0, 2, 8, 6 };
+            var cornerIndices = new[] { 0, 2, 8, 6 };
             for (int i = 0; i < 4; i++)
             {
-                var pieceToFit1 = result[idx1[i]];
+                var pieceToFit1 = result[sideIndices[i]];
                 // Direction from the corner to the first neighbour; for corner 0 and cell 1 this
                 // is East.
-                var side = (Rotation)((i + 1) % 4);
-                var pieceToFit2 = result[idx1[(i + 3) % 4]];
+                var side1 = (Rotation)((i + 1) % 4);
+                var pieceToFit2 = result[sideIndices[(i + 3) % 4]];
                 // Direction from the corner to the second neighbour; for corner 0 and cell 3 this
                 // is South.
-                var side2_ = (Rotation)((i + 2) % 4);
+                var side2 = (Rotation)((i + 2) % 4);
                 totalCost += FindBestCornerAndRemove(list, costFunction,
-                    out result[idx0[i]], pieceToFit1, side, pieceToFit2, side2_);
+                    out result[cornerIndices[i]], pieceToFit1, side1, pieceToFit2, side2);
             }
 
             return result;
