@@ -39,27 +39,27 @@ namespace PicturePuzzle
 
             // Width and height are little-endian 16-bit values at offsets 12 and 14.
             int size = result.Size = data[12] + (data[13] << 8);
-            int size_ = data[14] + (data[15] << 8);    
-            if (size != size_)
+            int height = data[14] + (data[15] << 8);    
+            if (size != height)
                 throw new Exception("Image is not quadratic");
             int offset = 18 + data[0];
-            if (data.Length < size * size_ * 3 + offset)
+            if (data.Length < size * height * 3 + offset)
                 throw new Exception("TGA file is too small");
-            result.bgr = new byte[size * size_ * 3];
+            result.bgr = new byte[size * height * 3];
             // Pixels are read right after the 18-byte header and the image ID field, so a colour
             // map is not skipped.
-            Array.Copy(data, offset, result.bgr, 0, size * size_ * 3);
+            Array.Copy(data, offset, result.bgr, 0, size * height * 3);
 
             // Bottom-left origin is flipped so that row 0 is always the top.
             if (attributes == 0)
             {
                 // flip vertically
-                for (int x = 0; x < size / 2; x++)
-                    for (int x2 = size - x - 1, c = 0; c < size * 3; c++)
+                for (int y = 0; y < size / 2; y++)
+                    for (int y2 = size - y - 1, c = 0; c < size * 3; c++)
                     {
-                        var tmp = result.bgr[x2 * size * 3 + c];
-                        result.bgr[x2 * size * 3 + c] = result.bgr[x * size * 3 + c];
-                        result.bgr[x * size * 3 + c] = tmp;
+                        var tmp = result.bgr[y2 * size * 3 + c];
+                        result.bgr[y2 * size * 3 + c] = result.bgr[y * size * 3 + c];
+                        result.bgr[y * size * 3 + c] = tmp;
     
                     }
             }
