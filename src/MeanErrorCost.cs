@@ -24,26 +24,26 @@ namespace PicturePuzzle
             {
                 for (int c = 0; c < 3; c++)
                 {
-                    float error1;
+                    float difference;
                     switch (side)
                     {
                         case Rotation.East:
                             // East compares p1's right column with p2's left column; each case
                             // pairs opposite edges at the same index i.
-                            error1 = p1.Get(n - 1, i, c) - p2.Get(0, i, c);
+                            difference = p1.Get(n - 1, i, c) - p2.Get(0, i, c);
                             break;
                         case Rotation.South:
-                            error1 = p1.Get(i, n - 1, c) - p2.Get(i, 0, c);
+                            difference = p1.Get(i, n - 1, c) - p2.Get(i, 0, c);
                             break;
                         case Rotation.West:
-                            error1 = p1.Get(0, i, c) - p2.Get(n - 1, i, c);
+                            difference = p1.Get(0, i, c) - p2.Get(n - 1, i, c);
                             break;
                         case Rotation.North:
                         default:
-                            error1 = p1.Get(i, 0, c) - p2.Get(i, n - 1, c);
+                            difference = p1.Get(i, 0, c) - p2.Get(i, n - 1, c);
                             break;
                     }
-                    error += error1 * error1;
+                    error += difference * difference;
                 }
             }
             // Never negative; identical borders give zero.
