@@ -48,8 +48,8 @@ namespace PicturePuzzle
                 int size = solution[0].Size;
                 // Bytes in one tile; the output holds nine of them, e.g. 100 px tiles give 30000
                 // bytes each.
-                int rowSize = size * size * 3;
-                outputTgaBGR = new byte[rowSize * 9];
+                int bytesPerPiece = size * size * 3;
+                outputTgaBGR = new byte[bytesPerPiece * 9];
                 for (int p = 0; p < 9; p++)
                 {
                     for (int y = 0; y < size; y++)
